@@ -314,7 +314,7 @@ public class ShopController : MonoBehaviour
 			startPos.z = 0;
 			Vector3 endPos = coinTarget.position;
 			endPos.z = 0;
-			AppManager.Instance.ShowCoinEffect(startPos, endPos, 8);
+			AppManager.Instance.ShowCoinEffect(8, startPos, endPos);
 		};
 
 		IAPController.Instance.BuyCoinPack();
@@ -331,7 +331,7 @@ public class ShopController : MonoBehaviour
 			startPos.z = 0;
 			Vector3 endPos = coinTarget.position;
 			endPos.z = 0;
-			AppManager.Instance.ShowCoinEffect(startPos, endPos, 10);
+			AppManager.Instance.ShowCoinEffect(10, startPos, endPos);
 		};
 
 		IAPController.Instance.BuyBigCoinPack();

@@ -11,18 +11,16 @@ public class SpinReward
 
 public enum SpinRewardType
 {
-    Coins,
-    Stars,
-    Brick,
-    Ball,
-    Power,
-    PowerUp,
-    NextLevel,
+    Coin,
+    Powerup,
+    Jackpot,
+    None,
 }
 
 public enum PowerUpType
 {
-    Magnet,
-    Laser,
-    Fireball
+    None,
+    Remover,
+    Doubler,
+    Undo
 }

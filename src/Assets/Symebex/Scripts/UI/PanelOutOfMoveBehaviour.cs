@@ -22,7 +22,7 @@ public class PanelOutOfMoveBehaviour : MonoBehaviour
 
     public void Show()
     {
-        if (Singleton<GameController>.Instance.currentPowerUpSelect != PowerUpType.NONE) return;
+        if (Singleton<GameController>.Instance.currentPowerUpSelect != PowerUpType.None) return;
 
         if (state != State.Appear)
         {

@@ -1,0 +1,5 @@
+public enum HolderType
+{
+    Normal,
+    Empty
+}

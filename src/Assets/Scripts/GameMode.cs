@@ -1,0 +1,12 @@
+public enum GameMode
+{
+    Classic,
+    Zero,
+    Max,
+    Frozen,
+    Painter,
+    UniCorn,
+    Heart,
+    Daily,
+    NewUser
+}

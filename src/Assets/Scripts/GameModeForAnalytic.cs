@@ -1,0 +1,11 @@
+public enum GameModeForAnalytic
+{
+    Daily,
+    Classic,
+    Max,
+    Zero,
+    UniCorn,
+    Frozen,
+    Painter,
+    Heart
+}

@@ -1,0 +1,9 @@
+public enum GameState
+{
+    Normal,
+    Playing,
+    Paused,
+    UsingPowerUp,
+    WaitForEffect,
+    GameOver
+}

@@ -1,0 +1,20 @@
+public enum SoundType
+{
+    MenuBgm,
+    InGameBgm,
+    EndGameBgm,
+    MatchNormal,
+    MatchNew,
+    Tap,
+    Slide,
+    Max,
+    Heart,
+    IceBreak,
+    PainterShoot,
+    UnicornShoot,
+    ZeroFly,
+    EarnCoin,
+    Spin,
+    Spin_Win,
+    Spin_Lose
+}

@@ -1,0 +1,26 @@
+public enum FirebaseKeys
+{
+    announcements_2048,
+    enableDefaultMapForNewUser,
+    timeResetSpin,
+    resetSpinAtTomorow,
+    coinsToUnlockHeart,
+    coinsToUnlockZero,
+    coinsToUnlockMax,
+    coinsToUnlockFrozen,
+    coinsToUnlockUnicorn,
+    classicLifetimeChallengeGoal,
+    classicLifetimeChallengeReward,
+    painterLifetimeChallengeGoal,
+    painterLifetimeChallengeReward,
+    heartLifetimeChallengeGoal,
+    heartLifetimeChallengeReward,
+    zeroLifetimeChallengeGoal,
+    zeroLifetimeChallengeReward,
+    maxLifetimeChallengeGoal,
+    maxLifetimeChallengeReward,
+    frozenLifetimeChallengeGoal,
+    frozenLifetimeChallengeReward,
+    unicornLifetimeChallengeGoal,
+    unicornLifetimeChallengeReward
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Data
+{
+    [Serializable]
+    public class MapReward
+    {
+        public int requiredTileNumber;
+        public int coinBonus;
+    }
+}

@@ -1,0 +1,9 @@
+public enum TileType
+{
+    Number,
+    Max,
+    Frozen,
+    Painter,
+    UniCorn,
+    Heart
+}

@@ -54,6 +54,22 @@ namespace UnityEngine
             PlayerPrefs.Forget();
         }
 
+        /// <summary>The player quits: every active behaviour gets OnDisable, and PlayerPrefs are written.</summary>
+        public static void Shutdown()
+        {
+            Run(() =>
+            {
+                foreach (var root in roots.ToList())
+                {
+                    if (root.activeInHierarchy)
+                    {
+                        Deactivate(root);
+                    }
+                }
+            });
+            PlayerPrefs.Save();
+        }
+
         public static void RegisterScene(int buildIndex, Action build)
         {
             scenes[buildIndex] = build;

@@ -180,6 +180,11 @@ namespace UnityEngine
             }
             return default(T);
         }
+
+        public T[] GetComponents<T>()
+        {
+            return components.OfType<T>().ToArray();
+        }
     }
 
     public class Component : Object

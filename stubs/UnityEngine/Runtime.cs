@@ -39,7 +39,8 @@ namespace UnityEngine
 
         public static void LogException(Exception e)
         {
-            LogError(e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
+            var frame = (e.StackTrace ?? "").Split('\n')[0].Trim();
+            LogError(e.GetType().Name + ": " + e.Message + " " + frame);
         }
     }
 

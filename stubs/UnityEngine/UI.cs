@@ -66,7 +66,7 @@ namespace UnityEngine.UI
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
 
         /// <summary>Whether a tap reaches it: shown, enabled, interactable, and no canvas group
-        /// above it blocks taps.</summary>
+        /// above it hides it or blocks taps.</summary>
         public bool IsClickable()
         {
             if (!gameObject.activeInHierarchy || !enabled || !interactable)
@@ -76,7 +76,7 @@ namespace UnityEngine.UI
             for (var t = transform; t != null; t = t.parent)
             {
                 var group = t.GetComponent<CanvasGroup>();
-                if (group != null && (!group.interactable || !group.blocksRaycasts))
+                if (group != null && (!group.interactable || !group.blocksRaycasts || group.alpha <= 0))
                 {
                     return false;
                 }

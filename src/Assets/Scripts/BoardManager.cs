@@ -840,7 +840,7 @@ public class BoardManager : MonoBehaviour
                 tile.PlayerAppearAnimation();
 
                 EmptyTiles.RemoveAt(randomId);
-                CheckEndGameDelay();
+                StartCoroutine(CheckEndGameDelay());
                 listAllTile.Add(tile);
             }
         }

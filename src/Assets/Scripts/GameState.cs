@@ -1,6 +1,5 @@
 public enum GameState
 {
-    Normal,
     Playing,
     Paused,
     UsingPowerUp,

@@ -378,6 +378,7 @@ public class GameController : Singleton<GameController>
             currentGameManager.DisableUsingPowerUp(true);
         }
         currentGameManager.state = GameState.Paused;
+        optionController.gameObject.SetActive(true);
         optionController.canvasGroup.alpha = 1;
         optionController.canvasGroup.interactable = true;
         optionController.canvasGroup.blocksRaycasts = true;
@@ -411,6 +412,7 @@ public class GameController : Singleton<GameController>
             optionController.canvasGroup.alpha = 0;
             optionController.canvasGroup.interactable = false;
             optionController.canvasGroup.blocksRaycasts = false;
+            optionController.gameObject.SetActive(false);
         });
     }
 
@@ -432,6 +434,7 @@ public class GameController : Singleton<GameController>
             currentGameManager.DisableUsingPowerUp(true);
         }
         currentGameManager.state = GameState.Paused;
+        shopController.gameObject.SetActive(true);
         shopController.canvasGroup.alpha = 1;
         shopController.canvasGroup.interactable = true;
         shopController.canvasGroup.blocksRaycasts = true;
@@ -467,6 +470,7 @@ public class GameController : Singleton<GameController>
             shopController.canvasGroup.alpha = 0;
             shopController.canvasGroup.interactable = false;
             shopController.canvasGroup.blocksRaycasts = false;
+            shopController.gameObject.SetActive(false);
         });
     }
 

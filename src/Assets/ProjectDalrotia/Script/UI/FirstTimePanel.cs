@@ -10,6 +10,15 @@ public class FirstTimePanel : MonoBehaviour
     public GameObject classicTutorial;
     public ScrollRect scrollRect;
 
+    private void Awake()
+    {
+        if (PlayerPrefs.GetInt(FIRST_TIME_KEY, 0) == 1)
+        {
+            scrollRect.gameObject.SetActive(true);
+            gameObject.SetActive(false);
+        }
+    }
+
     private void Hide()
     {
         scrollRect.gameObject.SetActive(true);

@@ -11,7 +11,7 @@ public class InputManager : MonoBehaviour
         gm = Singleton<GameController>.Instance.currentGameManager;
         if (object.ReferenceEquals(gm, null))
             return;
-        if (gm.state == GameState.Normal)
+        if (gm.state == GameState.Playing)
         {
             if (Input.GetKeyDown(KeyCode.RightArrow))
             {

@@ -296,19 +296,19 @@ public class FirebaseManager : Singleton<FirebaseManager>
 
             case DayOfWeek.Wednesday:
                 {
-                    callback("M0007");
+                    callback("m0007");
                 }
                 break;
 
             case DayOfWeek.Thursday:
                 {
-                    callback("M0007");
+                    callback("m0007");
                 }
                 break;
 
             case DayOfWeek.Friday:
                 {
-                    callback("M0013");
+                    callback("m0013");
                 }
                 break;
 

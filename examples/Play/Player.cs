@@ -130,9 +130,9 @@ public class Player
     /// <summary>Runs the clock on until moves and effects are done.</summary>
     public void Settle()
     {
+        float start = Time.time;
         Engine.RunFor(0.5f);
-        float limit = Time.time + 20f;
-        while (!Engine.QuitRequested && (Engine.Busy(2f) || WheelTurning()) && Time.time < limit)
+        while (!Engine.QuitRequested && ((Engine.Busy(2f) && Time.time < start + 4f) || (WheelTurning() && Time.time < start + 20f)))
         {
             Engine.Step();
         }

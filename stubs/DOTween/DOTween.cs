@@ -56,9 +56,9 @@ namespace DG.Tweening
             tweens.Clear();
         }
 
-        internal static bool HasFiniteTweens()
+        internal static bool HasTweensEndingWithin(float seconds)
         {
-            return tweens.Any(t => !t.killed && t.loops >= 0);
+            return tweens.Any(t => !t.killed && t.loops >= 0 && t.delay + t.duration * t.loops - t.elapsed <= seconds);
         }
 
         internal static void Kill(object target)

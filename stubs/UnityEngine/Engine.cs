@@ -119,10 +119,10 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>True while a finite tween, a short wait or a pending Invoke remains.</summary>
+        /// <summary>True while a tween, a wait or a pending Invoke ends within the horizon.</summary>
         public static bool Busy(float horizon)
         {
-            return DG.Tweening.DOTween.HasFiniteTweens()
+            return DG.Tweening.DOTween.HasTweensEndingWithin(horizon)
                 || coroutines.Any(c => !c.done && (c.endOfFrame || c.resumeAt - Time.time <= horizon))
                 || invokes.Any(i => i.repeat < 0 && i.at - Time.time <= horizon);
         }

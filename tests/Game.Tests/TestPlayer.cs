@@ -76,6 +76,66 @@ public abstract class TestPlayer : IDisposable
         Do("click Yes", "click " + mode, "click Play");
     }
 
+    /// <summary>Saved data of a player who answered the first-time question, saw every tutorial,
+    /// unlocked every mode and left a board (rows split by ';', "12*" frozen, "P64", "U32", "H", "MAX").</summary>
+    protected static void SaveBoard(string mapId, string layout, int coins = 120)
+    {
+        PlayerPrefs.SetInt("FIRST_TIME", 1);
+        foreach (GameMode mode in Enum.GetValues(typeof(GameMode)))
+        {
+            PlayerPrefs.SetInt("FIRST_TIME_TUTORIAL" + mode, 1);
+        }
+        var data = new PlayerData { coin = coins, fetched = true };
+        data.listUnlockedMode.AddRange(new[] { "Zero", "Max", "Frozen", "Unicorn", "Heart" });
+        PlayerPrefs.SetString("ATAD_REYALP", JsonUtility.ToJson(data));
+        var board = new BoardData();
+        foreach (var cell in layout.Split(new[] { ' ', ';' }, StringSplitOptions.RemoveEmptyEntries))
+        {
+            var type = cell == "MAX" ? TileType.Max : cell == "H" ? TileType.Heart : cell.EndsWith("*") ? TileType.Frozen
+                : cell.StartsWith("P") ? TileType.Painter : cell.StartsWith("U") ? TileType.UniCorn : TileType.Number;
+            var digits = cell.Trim('*', 'P', 'U');
+            board.listProp.Add(cell == "." ? new TileProp() : new TileProp(int.TryParse(digits, out var n) ? n : 0, type));
+        }
+        PlayerPrefs.SetString("RECORD_" + mapId, JsonUtility.ToJson(board));
+        PlayerPrefs.SetInt("SCORE_" + mapId, 100);
+        PlayerPrefs.Save();
+    }
+
+    /// <summary>Plays the board SaveBoard left: a mode from its menu button, a daily map as its card starts it.</summary>
+    protected void Resume(string mapId, string layout, int seed = 1, int coins = 120)
+    {
+        SaveBoard(mapId, layout, coins);
+        Launch(seed);
+        if (mapId.StartsWith("m"))
+        {
+            Engine.Run(() => Game.mainMenuController.StartGameWithMap(JsonUtility.FromJson<MapSetting>(Scenes.Map(mapId))));
+            Player.Settle();
+        }
+        else
+        {
+            Do("click " + mapId);
+        }
+        Do("click Play");
+    }
+
+    /// <summary>The board's cells as the start prints them, rows split by ';'.</summary>
+    protected static string[] Cells()
+    {
+        return Player.Board().Split('\n').Skip(1).SelectMany(l => l.Split(' ', StringSplitOptions.RemoveEmptyEntries)).ToArray();
+    }
+
+    /// <summary>Asserts the board matches a layout in which '?' is any cell.</summary>
+    protected static void AssertBoard(string expected)
+    {
+        var cells = Cells();
+        var want = expected.Split(new[] { ' ', ';' }, StringSplitOptions.RemoveEmptyEntries);
+        Assert.Equal(want.Length, cells.Length);
+        for (int i = 0; i < want.Length; i++)
+        {
+            Assert.True(want[i] == "?" || want[i] == cells[i], "cell " + i + ": expected " + want[i] + " in " + string.Join(" ", cells));
+        }
+    }
+
     public void Dispose()
     {
         Engine.Reset();

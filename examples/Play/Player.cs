@@ -259,10 +259,11 @@ public class Player
             {
                 shownTexts.Remove(text);
             }
-            else if (!shownTexts.TryGetValue(text, out var last) || last != text.text)
+            else if (!shownTexts.TryGetValue(text, out var last) || last != text.text + text.color.g)
             {
-                shownTexts[text] = text.text;
-                output.WriteLine("  " + text.gameObject.name + ": " + text.text.Replace("\n", " / "));
+                shownTexts[text] = text.text + text.color.g;
+                bool red = text.color.r > 0.9f && text.color.g < 0.1f && text.color.b < 0.1f;
+                output.WriteLine("  " + text.gameObject.name + ": " + text.text.Replace("\n", " / ") + (red ? " (red)" : ""));
             }
         }
         foreach (var line in DeviceLog.Take())

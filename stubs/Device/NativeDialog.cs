@@ -8,6 +8,12 @@ public static class NativeDialog
     private static string[] buttons;
     private static Action<int> onAnswer;
 
+    internal static void Reset()
+    {
+        buttons = null;
+        onAnswer = null;
+    }
+
     public static bool IsOpen
     {
         get { return buttons != null; }

@@ -52,6 +52,7 @@ namespace UnityEngine
             DG.Tweening.DOTween.Clear();
             Input.Clear();
             PlayerPrefs.Forget();
+            NativeDialog.Reset();
         }
 
         /// <summary>The player quits: every active behaviour gets OnDisable, and PlayerPrefs are written.</summary>

@@ -22,6 +22,8 @@ public abstract class TestPlayer : IDisposable
         Engine.Reset();
         Debug.Errors.Clear();
         DeviceLog.Take();
+        Firebase.Database.FirebaseDatabase.Clear();
+        UnityEngine.SocialPlatforms.Local.Clear();
     }
 
     /// <summary>Starts the game as a new process would: scene 0, then scene 1.</summary>

@@ -1,3 +1,4 @@
+using Firebase.Database;
 using Firebase.RemoteConfig;
 using System;
 using System.Collections.Generic;
@@ -420,6 +421,10 @@ public class FirebaseManager : Singleton<FirebaseManager>
         var id = Singleton<PlayerDataManagement>.Instance.currentData.playerInfo.id;
         if (string.IsNullOrEmpty(id))
             return;
+
+        var shortInfo = new PlayerShortInfo(Singleton<PlayerDataManagement>.Instance.currentData.playerInfo);
+        shortInfo.timeLaunch = GameUtils.getCurrentTimeSecondLocalTime();
+        FirebaseDatabase.DefaultInstance.GetReference(DEFAULT_USER_SHORT_INFO).Child(id).SetRawJsonValueAsync(JsonUtility.ToJson(shortInfo));
     }
 
     public void UpdateRanking()
@@ -429,6 +434,8 @@ public class FirebaseManager : Singleton<FirebaseManager>
             return;
 
         var dataPath = GetLeaderboardDatabasePath();
+        FirebaseDatabase.DefaultInstance.GetReference(dataPath).Child(id).Child("rank")
+            .SetValueAsync(Singleton<PlayerDataManagement>.Instance.currentData.playerInfo.rank);
     }
 
     public void ClearNotify()
@@ -438,6 +445,14 @@ public class FirebaseManager : Singleton<FirebaseManager>
             return;
 
         var dataPath = GetLeaderboardDatabasePath();
+        var reference = FirebaseDatabase.DefaultInstance.GetReference(dataPath).Child(id);
+        reference.GetValueAsync().ContinueWith(task =>
+        {
+            if (!task.IsFaulted && task.Result.Exists)
+            {
+                reference.Child("notify").SetValueAsync(0);
+            }
+        });
     }
 
     public void SyncHigScore()
@@ -510,6 +525,13 @@ public class FirebaseManager : Singleton<FirebaseManager>
                 Singleton<NativeLeaderboardController>.Instance.ReportScore(GameMode.Daily, Singleton<PlayerDataManagement>.Instance.currentData.playerInfo.highScore);
         };
         reportAction();
+
+        var json = JsonUtility.ToJson(Singleton<PlayerDataManagement>.Instance.currentData.playerInfo);
+        FirebaseDatabase.DefaultInstance.GetReference(GetLeaderboardDatabasePath()).Child(id).SetRawJsonValueAsync(json).ContinueWith(task =>
+        {
+            if (success != null)
+                success();
+        });
     }
 
     public void ReportHighScoreYesterday(int score, int maxTile)
@@ -519,6 +541,17 @@ public class FirebaseManager : Singleton<FirebaseManager>
             return;
 
         var dataPath = GetLeaderboardDatabasePathByDateOfWeek(DateTime.Now.AddDays(-1));
+        var info = JsonUtility.FromJson<PlayerInfo>(JsonUtility.ToJson(Singleton<PlayerDataManagement>.Instance.currentData.playerInfo));
+        info.highScore = score;
+        info.maxTile = maxTile;
+        var reference = FirebaseDatabase.DefaultInstance.GetReference(dataPath).Child(id);
+        reference.GetValueAsync().ContinueWith(task =>
+        {
+            if (!task.IsFaulted && (!task.Result.Exists || new PlayerInfo((Dictionary<string, object>)task.Result.Value).highScore < score))
+            {
+                reference.SetRawJsonValueAsync(JsonUtility.ToJson(info));
+            }
+        });
     }
 
     public void ResetLeaderboard()
@@ -529,30 +562,80 @@ public class FirebaseManager : Singleton<FirebaseManager>
 
         var day = DateTime.Now.AddDays(-2).DayOfWeek.ToString().ToLower();
         var dataPath = string.Format("{0}/{1}/{2}", DEFAULT_LEADERBOARD_PATH, day, id);
+        FirebaseDatabase.DefaultInstance.GetReference(dataPath).SetValueAsync(null);
     }
 
     public void GetPlayerInfo(string dataPath, string id, Action<PlayerInfo> success, Action failed = null)
     {
         if (string.IsNullOrEmpty(id))
             return;
+
+        FirebaseDatabase.DefaultInstance.GetReference(dataPath).Child(id).GetValueAsync().ContinueWith(task =>
+        {
+            if (task.IsFaulted || !task.Result.Exists)
+            {
+                if (failed != null)
+                    failed();
+                return;
+            }
+            success(new PlayerInfo((Dictionary<string, object>)task.Result.Value));
+        });
     }
 
     public void GetLeaderboard(int limit, Action<List<PlayerInfo>> success, Action failed = null, string dataPath = "")
     {
         if (string.IsNullOrEmpty(dataPath))
             dataPath = GetLeaderboardDatabasePath();
+
+        FirebaseDatabase.DefaultInstance.GetReference(dataPath).OrderByChild("highScore").LimitToLast(limit).GetValueAsync().ContinueWith(task =>
+        {
+            if (task.IsFaulted)
+            {
+                if (failed != null)
+                    failed();
+                return;
+            }
+            var list = new List<PlayerInfo>();
+            foreach (var child in task.Result.Children)
+            {
+                list.Insert(0, new PlayerInfo((Dictionary<string, object>)child.Value));
+            }
+            success(list);
+        });
     }
 
     public void GetRankingByHighScore(int score, Action<long> success, Action failed = null, string dataPath = "")
     {
         if (string.IsNullOrEmpty(dataPath))
             dataPath = GetLeaderboardDatabasePath();
+
+        FirebaseDatabase.DefaultInstance.GetReference(dataPath).OrderByChild("highScore").StartAt(score + 1).GetValueAsync().ContinueWith(task =>
+        {
+            if (task.IsFaulted)
+            {
+                if (failed != null)
+                    failed();
+                return;
+            }
+            success(task.Result.ChildrenCount + 1);
+        });
     }
 
     public void GetTotalPlayer(Action<long> success, Action failed = null, string dataPath = "")
     {
         if (string.IsNullOrEmpty(dataPath))
             dataPath = GetLeaderboardDatabasePath();
+
+        FirebaseDatabase.DefaultInstance.GetReference(dataPath).GetValueAsync().ContinueWith(task =>
+        {
+            if (task.IsFaulted)
+            {
+                if (failed != null)
+                    failed();
+                return;
+            }
+            success(task.Result.ChildrenCount);
+        });
     }
 
     public void SetDefaultConfig()

@@ -154,7 +154,7 @@ public class Player
         for (var t = c.transform; t != null; t = t.parent)
         {
             var group = t.GetComponent<CanvasGroup>();
-            if (group != null && group.alpha <= 0)
+            if ((group != null && group.alpha <= 0) || t.localScale.x == 0)
             {
                 return false;
             }

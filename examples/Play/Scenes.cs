@@ -38,7 +38,7 @@ public static class Scenes
         Add<GameInitBehaviour>("GameInit", canvas).loadingImage = Img("Loading", canvas);
     }
 
-    private static void BuildMain()
+    public static void BuildMain()
     {
         Go("Main Camera").AddComponent<Camera>();
         var prefabs = Go("Prefabs", null, false).transform;
@@ -365,6 +365,7 @@ public static class Scenes
         Btn("Leaderboard", root, ui.ShowNativerLeaderboard);
         Btn("DailyLeaderboard", root, () =>
         {
+            game.currentGameManager.state = GameState.Paused;
             GameUIMovementManager.Instance.ShowDailyLeaderboard();
             game.dailyLeaderboard.OnShow();
             game.dailyLeaderboard.canvasGroup.alpha = 1;

@@ -24,16 +24,32 @@ public abstract class TestPlayer : IDisposable
         DeviceLog.Take();
         Firebase.Database.FirebaseDatabase.Clear();
         UnityEngine.SocialPlatforms.Local.Clear();
+        GooglePlayGames.PlayGamesPlatform.Instance.SignOut();
+        Social.Active = new UnityEngine.SocialPlatforms.Local();
+        DeviceLog.Take();
     }
 
     /// <summary>Starts the game as a new process would: scene 0, then scene 1.</summary>
-    protected void Launch(int seed = 1)
+    protected void Launch(int seed = 1, Action afterMainSceneBuilt = null)
     {
         typeof(IAPController).GetField("m_StoreController", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         typeof(IAPController).GetField("m_StoreExtensionProvider", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         UnityEngine.Random.InitState(seed);
         Player = new Player(Output);
-        Player.Launch();
+        if (afterMainSceneBuilt == null)
+        {
+            Player.Launch();
+            return;
+        }
+        Engine.Reset();
+        Scenes.Register();
+        Engine.RegisterScene(1, () =>
+        {
+            Scenes.BuildMain();
+            afterMainSceneBuilt();
+        });
+        UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+        Player.Settle();
     }
 
     /// <summary>Quits and starts again on the same save folder.</summary>
@@ -80,14 +96,15 @@ public abstract class TestPlayer : IDisposable
 
     /// <summary>Saved data of a player who answered the first-time question, saw every tutorial,
     /// unlocked every mode and left a board (rows split by ';', "12*" frozen, "P64", "U32", "H", "MAX").</summary>
-    protected static void SaveBoard(string mapId, string layout, int coins = 120)
+    protected static void SaveBoard(string mapId, string layout, int coins = 120, bool newUser = false)
     {
         PlayerPrefs.SetInt("FIRST_TIME", 1);
         foreach (GameMode mode in Enum.GetValues(typeof(GameMode)))
         {
             PlayerPrefs.SetInt("FIRST_TIME_TUTORIAL" + mode, 1);
         }
-        var data = new PlayerData { coin = coins, fetched = true };
+        var data = new PlayerData { coin = coins, fetched = true, enableDefaultMapForNewUser = true };
+        data.timeInstallGame = newUser ? GameUtils.getCurrentTimeSecondLocalTime() - 3600 : 1;
         data.listUnlockedMode.AddRange(new[] { "Zero", "Max", "Frozen", "Unicorn", "Heart" });
         PlayerPrefs.SetString("ATAD_REYALP", JsonUtility.ToJson(data));
         var board = new BoardData();

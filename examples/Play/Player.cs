@@ -131,9 +131,14 @@ public class Player
     public void Settle()
     {
         float start = Time.time;
+        float effectsEnd = start + 4f;
         Engine.RunFor(0.5f);
-        while (!Engine.QuitRequested && ((Engine.Busy(2f) && Time.time < start + 4f) || (WheelTurning() && Time.time < start + 20f)))
+        while (!Engine.QuitRequested && ((Engine.Busy(2f) && Time.time < effectsEnd) || (WheelTurning() && Time.time < start + 20f)))
         {
+            if (WheelTurning())
+            {
+                effectsEnd = Time.time + 4f;
+            }
             Engine.Step();
         }
     }
@@ -180,7 +185,7 @@ public class Player
             ("rating", game.ratingPanelBehaviour.gameObject.activeSelf),
             ("mini shop", UnityEngine.Object.FindObjectOfType<MiniShopController>() != null),
             ("wheel", game.spinnerController.canvasGroup.alpha > 0),
-            ("wheel reward", game.spinnerController.rewardController.gameObject.activeSelf),
+            ("wheel reward", Visible(game.spinnerController.rewardController)),
             ("unlock panel", game.mainMenuController.allMainMenuButton.Any(b => b.unlockPanel.gameObject.activeInHierarchy)),
             ("language list", game.optionController.selectLanguageBehaviour.gameObject.activeInHierarchy),
             ("credits", game.gameUIController.credit.canvasGroup.alpha > 0),

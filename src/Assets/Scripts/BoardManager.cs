@@ -213,6 +213,7 @@ public class BoardManager : MonoBehaviour
         GameController.Instance.gameUIController.DisableHighlightPowerups();
         state = GameState.Paused;
         ScoreTracker.Instance.hasNewHighScore = false;
+        UpdateNameModeLanguage();
         GameController.Instance.StartCoroutine(SetupDelay(map));
     }
 

@@ -22,6 +22,10 @@ public class ButtonLanguageBehaviour : MonoBehaviour
         PlayerPrefs.SetString(GameConts.DEFAULT_LANGUAGE_KEY, languageCode);
         PlayerPrefs.Save();
         Singleton<GameController>.Instance.optionController.ResetLangNameText();
+        if (Singleton<GameController>.Instance.currentGameManager != null)
+        {
+            Singleton<GameController>.Instance.currentGameManager.UpdateNameModeLanguage();
+        }
         selectLanguageBehaviour.Hide();
     }
 }

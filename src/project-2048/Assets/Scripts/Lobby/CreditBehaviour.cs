@@ -13,6 +13,7 @@ public class CreditBehaviour : MonoBehaviour
 
     private void Awake()
     {
+        txtInfo.text = creditInfo;
     }
 
     public void Show()

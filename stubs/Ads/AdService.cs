@@ -6,7 +6,7 @@ namespace Ads
 {
     public static class AdService
     {
-        public static bool BannerShown { get; private set; }
+        private static bool bannerShown;
 
         public static void ShowInterstitial()
         {
@@ -15,16 +15,16 @@ namespace Ads
 
         public static void ShowBanner()
         {
-            if (!BannerShown)
+            if (!bannerShown)
             {
-                BannerShown = true;
+                bannerShown = true;
                 DeviceLog.Write("ads: banner shown");
             }
         }
 
         public static void HideBanner()
         {
-            BannerShown = false;
+            bannerShown = false;
             DeviceLog.Write("ads: banner removed");
         }
 

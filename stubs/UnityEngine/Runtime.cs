@@ -24,8 +24,6 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static readonly List<string> Errors = new List<string>();
-
         public static void Log(object message)
         {
             DeviceLog.Write("log: " + message);
@@ -33,7 +31,6 @@ namespace UnityEngine
 
         public static void LogError(object message)
         {
-            Errors.Add(message.ToString());
             DeviceLog.Write("error: " + message);
         }
 
@@ -159,11 +156,6 @@ namespace UnityEngine
         public static void Feed(KeyCode key = KeyCode.None, Touch[] touches = null, bool mouseUp = false)
         {
             queued.Enqueue((key, touches ?? new Touch[0], mouseUp));
-        }
-
-        public static bool Pending
-        {
-            get { return queued.Count > 0; }
         }
 
         internal static void NextFrame()
@@ -319,11 +311,6 @@ namespace UnityEngine
         public void SetBool(string name, bool value)
         {
             bools[name] = value;
-        }
-
-        public bool GetBool(string name)
-        {
-            return bools.TryGetValue(name, out var v) && v;
         }
     }
 

@@ -94,11 +94,6 @@ namespace UnityEngine
         {
             SetSiblingIndex(int.MaxValue);
         }
-
-        public int GetSiblingIndex()
-        {
-            return parentTransform == null ? 0 : parentTransform.children.IndexOf(this);
-        }
     }
 
     public class RectTransform : Transform

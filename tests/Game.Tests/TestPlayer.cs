@@ -20,7 +20,6 @@ public abstract class TestPlayer : IDisposable
     {
         Application.persistentDataPath = folder;
         Engine.Reset();
-        Debug.Errors.Clear();
         DeviceLog.Take();
         Firebase.Database.FirebaseDatabase.Clear();
         UnityEngine.SocialPlatforms.Local.Clear();

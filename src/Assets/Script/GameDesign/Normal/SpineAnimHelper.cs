@@ -8,14 +8,12 @@ using UnityEngine;
 public class SpineAnimHelper : MonoBehaviour
 {
     public Action endCallback;
-    public string currentAnim;
 
     private bool isEnding;
     private float startTime;
 
     public void SetAnim(string animName, bool loop = false)
     {
-        currentAnim = animName;
         isEnding = !loop;
         startTime = Time.time;
     }

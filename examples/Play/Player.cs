@@ -20,10 +20,19 @@ public class Player
         this.output = output;
     }
 
-    public void Launch()
+    /// <summary>Starts the player on scene 0; a test may change the main scene once it is built.</summary>
+    public void Launch(Action afterMainSceneBuilt = null)
     {
         Engine.Reset();
         Scenes.Register();
+        if (afterMainSceneBuilt != null)
+        {
+            Engine.RegisterScene(1, () =>
+            {
+                Scenes.BuildMain();
+                afterMainSceneBuilt();
+            });
+        }
         SceneManager.LoadScene(0);
         Settle();
     }
@@ -263,12 +272,14 @@ public class Player
             if (!visible)
             {
                 shownTexts.Remove(text);
+                continue;
             }
-            else if (!shownTexts.TryGetValue(text, out var last) || last != text.text + text.color.g)
+            bool red = text.color.r > 0.9f && text.color.g < 0.1f && text.color.b < 0.1f;
+            var shown = "  " + text.gameObject.name + ": " + text.text.Replace("\n", " / ") + (red ? " (red)" : "");
+            if (!shownTexts.TryGetValue(text, out var last) || last != shown)
             {
-                shownTexts[text] = text.text + text.color.g;
-                bool red = text.color.r > 0.9f && text.color.g < 0.1f && text.color.b < 0.1f;
-                output.WriteLine("  " + text.gameObject.name + ": " + text.text.Replace("\n", " / ") + (red ? " (red)" : ""));
+                shownTexts[text] = shown;
+                output.WriteLine(shown);
             }
         }
         foreach (var line in DeviceLog.Take())

@@ -35,20 +35,7 @@ public abstract class TestPlayer : IDisposable
         typeof(IAPController).GetField("m_StoreExtensionProvider", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         UnityEngine.Random.InitState(seed);
         Player = new Player(Output);
-        if (afterMainSceneBuilt == null)
-        {
-            Player.Launch();
-            return;
-        }
-        Engine.Reset();
-        Scenes.Register();
-        Engine.RegisterScene(1, () =>
-        {
-            Scenes.BuildMain();
-            afterMainSceneBuilt();
-        });
-        UnityEngine.SceneManagement.SceneManager.LoadScene(0);
-        Player.Settle();
+        Player.Launch(afterMainSceneBuilt);
     }
 
     /// <summary>Quits and starts again on the same save folder.</summary>

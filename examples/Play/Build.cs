@@ -91,6 +91,10 @@ public static class Build
         {
             foreach (var c in go.GetComponents<Component>())
             {
+                if (c is AudioSource)
+                {
+                    continue; // an AudioSource with no clip has none
+                }
                 for (var t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
                 {
                     foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))

@@ -12,7 +12,7 @@ using UnityEngine.UI;
 /// what the screen shows after each.</summary>
 public class Player
 {
-    private readonly Dictionary<Text, string> shownTexts = new Dictionary<Text, string>();
+    private readonly Dictionary<Component, string> shownTexts = new Dictionary<Component, string>();
     private readonly TextWriter output;
 
     public Player(TextWriter output)
@@ -253,6 +253,26 @@ public class Player
         return sb.ToString().TrimEnd();
     }
 
+    private void PrintCrowns(Component card, string name, Image[] crowns, Sprite won)
+    {
+        if (!Visible(crowns[0]))
+        {
+            shownTexts.Remove(card);
+            return;
+        }
+        PrintChanged(card, name + " crowns: " + crowns.Count(c => c.sprite == won) + "/" + crowns.Length);
+    }
+
+    private void PrintChanged(Component key, string line)
+    {
+        var shown = "  " + line;
+        if (!shownTexts.TryGetValue(key, out var last) || last != shown)
+        {
+            shownTexts[key] = shown;
+            output.WriteLine(shown);
+        }
+    }
+
     public void Print()
     {
         output.WriteLine("== " + Screen());
@@ -268,19 +288,24 @@ public class Player
         }
         foreach (var text in UnityEngine.Object.FindObjectsOfType<Text>())
         {
-            bool visible = text.enabled && Visible(text) && !string.IsNullOrEmpty(text.text);
+            bool visible = text.enabled && text.color.a > 0 && Visible(text) && !string.IsNullOrEmpty(text.text);
             if (!visible)
             {
                 shownTexts.Remove(text);
                 continue;
             }
             bool red = text.color.r > 0.9f && text.color.g < 0.1f && text.color.b < 0.1f;
-            var shown = "  " + text.gameObject.name + ": " + text.text.Replace("\n", " / ") + (red ? " (red)" : "");
-            if (!shownTexts.TryGetValue(text, out var last) || last != shown)
+            PrintChanged(text, text.gameObject.name + ": " + text.text.Replace("\n", " / ") + (red ? " (red)" : ""));
+        }
+        var game = GameController.Instance;
+        if (game != null)
+        {
+            // the crowns won on each menu card are sprites: told from the crown images SetupCrown sets
+            foreach (var card in game.mainMenuController.allMainMenuButton)
             {
-                shownTexts[text] = shown;
-                output.WriteLine(shown);
+                PrintCrowns(card, card.mapId, card.crowns, card.sprWhiteCrown);
             }
+            PrintCrowns(game.todayChallenge, "Daily", game.todayChallenge.crowns, game.todayChallenge.sprWhiteCrown);
         }
         foreach (var line in DeviceLog.Take())
         {

@@ -281,7 +281,7 @@ public static class Scenes
         return board;
     }
 
-    private static PowerUpButtonController PowerUp(GameController game, string name, PowerUpType type, Transform parent, Transform miniShops, CoinBarBehaviour coins)
+    private static PowerUpButtonController PowerUp(GameController game, string name, PowerUpType type, Transform parent, Transform miniShops)
     {
         var button = Btn(name, parent);
         var power = button.gameObject.AddComponent<PowerUpButtonController>();
@@ -307,7 +307,8 @@ public static class Scenes
         Btn("Close", group.transform, shop.Hide);
         shop.title = Mover(Go(name + "ShopTitle", group.transform), 0, 300);
         shop.topCanvasGroup = game.coinBarBehaviour.transform.parent.gameObject.GetComponent<CanvasGroup>();
-        shop.coinBar = coins;
+        shop.coinBar = Add<CoinBarBehaviour>(name + "ShopCoins", group.transform);
+        shop.coinBar.txtCoin = Label(name + "ShopCoinText", shop.coinBar.transform);
         return power;
     }
 
@@ -348,9 +349,9 @@ public static class Scenes
         ui.btnShop = Mover(shop.gameObject, 0, 300);
         var option = Btn("Option", root, game.OpenOptionPanel);
         ui.btnOption = Mover(option.gameObject, 0, 300);
-        game.btnRemoverPowerUp = PowerUp(game, "Remover", PowerUpType.Remover, bottom, miniShops, coins);
-        game.btnDoublerPowerUp = PowerUp(game, "Doubler", PowerUpType.Doubler, bottom, miniShops, coins);
-        game.btnUndoPowerUp = PowerUp(game, "Undo", PowerUpType.Undo, bottom, miniShops, coins);
+        game.btnRemoverPowerUp = PowerUp(game, "Remover", PowerUpType.Remover, bottom, miniShops);
+        game.btnDoublerPowerUp = PowerUp(game, "Doubler", PowerUpType.Doubler, bottom, miniShops);
+        game.btnUndoPowerUp = PowerUp(game, "Undo", PowerUpType.Undo, bottom, miniShops);
         ui.btnClear = Mover(game.btnRemoverPowerUp.gameObject, 0, -300);
         ui.btnX2 = Mover(game.btnDoublerPowerUp.gameObject, 0, -300);
         ui.btnUndo = Mover(game.btnUndoPowerUp.gameObject, 0, -300);

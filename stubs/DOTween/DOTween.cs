@@ -1,6 +1,7 @@
 // Stand-in for DOTween (DG.Tweening): each DO* call interpolates its target over its duration
 // on the engine's clock. SetDelay, SetEase (every easing is plain), SetLoops(-1) (never ends)
 // and OnComplete (runs when the tween ends) are honoured; Kill and DOKill accept a null tween.
+// As in DOTween's default safe mode, an error in a callback is logged as a warning.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -112,7 +113,7 @@ namespace DG.Tweening
                     }
                     catch (Exception e)
                     {
-                        UnityEngine.Debug.LogException(e);
+                        UnityEngine.Debug.LogWarning("a tween callback's error, caught (safe mode): " + e.GetType().Name + ": " + e.Message);
                     }
                 }
             }

@@ -29,6 +29,11 @@ namespace UnityEngine
             DeviceLog.Write("log: " + message);
         }
 
+        public static void LogWarning(object message)
+        {
+            DeviceLog.Write("warning: " + message);
+        }
+
         public static void LogError(object message)
         {
             DeviceLog.Write("error: " + message);

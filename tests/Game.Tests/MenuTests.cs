@@ -26,6 +26,7 @@ public class MenuTests : TestPlayer
             Assert.Equal("menu + unlock panel", Player.Screen());
             Do("click Yes");
             Assert.Equal(30, Data.coin);
+            Assert.Equal("30", TextOf("CoinText"));
             Assert.Contains("analytics: unlock_mode mode=Zero", DeviceLog.Take());
             Relaunch();
             Launch();

@@ -62,6 +62,7 @@ public class PowerUpTests : TestPlayer
         Data.remover = 0;
         Do("click Remover");
         Assert.Equal("+", TextOf("RemoverCount"));
+        Assert.Equal(coins.ToString(), TextOf("RemoverShopCoinText"));
         Assert.Equal("game + mini shop", Player.Screen());
         Player.Click("Buy1");
         Engine.Step();
@@ -83,6 +84,7 @@ public class PowerUpTests : TestPlayer
         Assert.Equal(50, Data.coin);
         Assert.Equal(13, Data.undo);
         Assert.Equal("50", TextOf("ShopCoinText"));
+        Assert.Equal("50", TextOf("CoinText"));
         Assert.Contains(DeviceLog.Take(), l => l.StartsWith("dialog: Purchase successful"));
         Do("answer OK", "click BuyDoubler");
         Assert.Equal(50, Data.coin);

@@ -143,6 +143,7 @@ public class ShopController : MonoBehaviour
 			PlayerDataManagement.Instance.Save();
 
 			coinBar.UpdateCoin();
+			GameController.Instance.coinBarBehaviour.UpdateCoin();
 			UpdateTextPriceStatus();
 
 			AnalyticManager.Instance.SetEventPowerupsPurchase(PowerUpType.Remover.ToString().ToUpper(), 10, "COINS");
@@ -177,6 +178,7 @@ public class ShopController : MonoBehaviour
 			PlayerDataManagement.Instance.Save();
 
 			coinBar.UpdateCoin();
+			GameController.Instance.coinBarBehaviour.UpdateCoin();
 			UpdateTextPriceStatus();
 
 			AnalyticManager.Instance.SetEventPowerupsPurchase(PowerUpType.Undo.ToString().ToUpper(), 10, "COINS");
@@ -211,6 +213,7 @@ public class ShopController : MonoBehaviour
 			PlayerDataManagement.Instance.Save();
 
 			coinBar.UpdateCoin();
+			GameController.Instance.coinBarBehaviour.UpdateCoin();
 			UpdateTextPriceStatus();
 
 			AnalyticManager.Instance.SetEventPowerupsPurchase(PowerUpType.Doubler.ToString().ToUpper(), 10, "COINS");
@@ -276,7 +279,7 @@ public class ShopController : MonoBehaviour
 			}
 			else
 			{
-				PlayerDataManagement.Instance.currentData.undo += 1;
+				PlayerDataManagement.Instance.currentData.undo += 2;
 				powerupType = GameTextManager.Instance.LoadTextFromId(TEXT_ID.UNDO);
 				quantity = 2;
 			}

@@ -338,6 +338,7 @@ public class MainMenuButtonController : MonoBehaviour
 
         CloseUnlockPanel();
         mainMenuController.coinBar.UpdateCoin();
+        Singleton<GameController>.Instance.coinBarBehaviour.UpdateCoin();
 
         crownHolder.SetActive(true);
         coinBarObj.SetActive(false);

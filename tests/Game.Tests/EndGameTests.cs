@@ -41,4 +41,41 @@ public class EndGameTests : TestPlayer
         Assert.Equal("60", TextOf("CoinText"));
         Assert.Equal("game + end screen", Player.Screen());
     }
+
+    [Fact]
+    public void RatingIsAskedOnRetryAfterTheFirstCrownedGameOnly()
+    {
+        Resume("Classic", "2 4 2 4;4 2 4 2;2 4 2 8;4 2 1024 1024");
+        Do("key LeftArrow", "wait 6", "click Skip", "click Retry");
+        Assert.Equal("game + rating", Player.Screen());
+        Do("click Yes", "click Yes");
+        Assert.Equal("game", Player.Screen());
+        var log = DeviceLog.Take();
+        Assert.Contains("analytics: rate_game answer=RATE", log);
+        Assert.Contains("open url: market://details?id=" + GameConts.DEFAULT_PACKAGE_NAME, log);
+        Relaunch();
+
+        Resume("Classic", "2 4 2 4;4 2 4 2;2 4 2 8;4 2 2048 2048");
+        Do("key LeftArrow", "wait 6", "click Skip", "click Retry");
+        Assert.Equal(2, PlayerPrefs.GetInt(GameConts.DEFAULT_CROWN + "Classic"));
+        Assert.Equal("game", Player.Screen());
+    }
+
+    [Fact]
+    public void ScoreReportedAtTheEndIsWhatTheModesLeaderboardShows()
+    {
+        Resume("Zero", "2 4 2 4;4 2 4 2;2 4 2 8;4 2 8 8");
+        Do("key LeftArrow", "wait 6");
+        DeviceLog.Take();
+        Do("click Leaderboard");
+        Assert.Contains("leaderboard YOUR_ZERO_LEADERBOARD_ID (AllTime): #1 root 108", DeviceLog.Take());
+    }
+
+    [Fact]
+    public void EndGameEventCarriesWhatWasPlayed()
+    {
+        Resume("Classic", "2 4 2 4;4 2 4 2;2 4 2 8;4 2 4 8");
+        Do("key DownArrow", "click Undo", "click Doubler", "tile 3 2", "key LeftArrow", "wait 6", "click Share", "click Retry");
+        Assert.Contains("analytics: end_game map=Classic mode=Classic score=108 best_tile=16 undo_used=1 remove_used=0 x2_used=1 result_shared=1", DeviceLog.Take());
+    }
 }

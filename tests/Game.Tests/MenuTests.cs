@@ -52,7 +52,9 @@ public class MenuTests : TestPlayer
         Assert.False(SoundManager.Instance.MusicEnable);
         Assert.True(SoundManager.Instance.backgroudMusicAudioSource.mute);
         Assert.False(SoundManager.Instance.SoundEnable);
-        Do("click Language", "click Tiếng Việt");
+        Do("click Credits");
+        Assert.StartsWith("2048 Daily Challenges", TextOf("CreditsText"));
+        Do("click CloseCredits", "click Language", "click Tiếng Việt");
         Assert.Equal("Tiếng Việt", TextOf("LanguageName"));
         Assert.Equal("Cổ điển", TextOf("Board4x4Mode"));
         DeviceLog.Take();
@@ -65,6 +67,8 @@ public class MenuTests : TestPlayer
         Assert.False(SoundManager.Instance.SoundEnable);
         Assert.Equal("vi", LanguageManager.Instance.CurrentlyLoadedCulture.languageCode);
         Assert.Equal("đã khóa", GameTextManager.Instance.LoadTextFromId(TEXT_ID.LOCKED));
+        Do("click Classic");
+        Assert.Equal("Cổ điển", TextOf("Board4x4Mode"));
     }
 
     [Theory]

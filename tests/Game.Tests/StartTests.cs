@@ -39,4 +39,39 @@ public class StartTests : TestPlayer
         Assert.Equal(2, ScoreTracker.Instance.Score);
         Assert.Equal(2, ScoreTracker.Instance.HighScore);
     }
+
+    [Fact]
+    public void NewPlayerGetsTheClassicRuleOverABoardThatWaitsForIt()
+    {
+        Launch();
+        Do("click No", "click Classic");
+        Assert.Equal("game + tutorial", Player.Screen());
+        Assert.Equal("Swipe to move all tiles. Two equal tiles merge into their sum.", TextOf("ClassicRule"));
+        var board = Player.Board();
+        Do("key LeftArrow", "key UpArrow");
+        Assert.Equal(board, Player.Board());
+
+        Do("click Play", "key LeftArrow", "key UpArrow");
+        Assert.NotEqual(board, Player.Board());
+        Do("key Escape", "click Classic");
+        Assert.Equal("game", Player.Screen());
+    }
+
+    [Theory]
+    [InlineData("key Escape")]
+    [InlineData("pause")]
+    public void BoardTheGameSavedComesBackAfterARelaunch(string leave)
+    {
+        StartMode("Classic", 6);
+        Do("key LeftArrow", "key UpArrow", "key RightArrow");
+        var cells = Cells();
+        int score = ScoreTracker.Instance.Score;
+        Do(leave);
+        Relaunch();
+
+        Launch(2);
+        Do("click Classic");
+        Assert.Equal(cells, Cells());
+        Assert.Equal(score, ScoreTracker.Instance.Score);
+    }
 }

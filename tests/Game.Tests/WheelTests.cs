@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Firebase.RemoteConfig;
 using UnityEngine;
 using Xunit;
@@ -78,5 +79,17 @@ public class WheelTests : TestPlayer
         }
         Assert.False(Game.mainMenuController.luckyWheelMenuButton.activeSelf);
         Assert.True(Game.mainMenuController.luckyWheelCounterObj.activeSelf);
+    }
+
+    [Fact]
+    public void LaunchSchedulesTodaysChallengeForMidnightAndASpinTheNextFreeSpin()
+    {
+        OpenWheel(1);
+        int untilMidnight = (int)(System.DateTime.Today.AddDays(1) - System.DateTime.Now).TotalSeconds;
+        var launch = DeviceLog.Take().Single(l => l.StartsWith("notification: \"2048 Daily Challenges\""));
+        Assert.InRange(int.Parse(launch.Split(' ')[5]), untilMidnight - 2, untilMidnight + 2);
+
+        Do("click Spin");
+        Assert.Contains("notification: \"Lucky Wheel\" in 14400 s: Your free spin is ready!", DeviceLog.Take());
     }
 }

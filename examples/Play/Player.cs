@@ -12,7 +12,7 @@ using UnityEngine.UI;
 /// what the screen shows after each.</summary>
 public class Player
 {
-    private readonly Dictionary<Component, string> shownTexts = new Dictionary<Component, string>();
+    private readonly Dictionary<Component, string> shownLines = new Dictionary<Component, string>();
     private readonly TextWriter output;
 
     public Player(TextWriter output)
@@ -80,7 +80,7 @@ public class Player
                 Engine.SendApplicationPause(false);
                 break;
             case "show":
-                shownTexts.Clear();
+                shownLines.Clear();
                 break;
             case "quit":
                 Application.Quit();
@@ -257,7 +257,7 @@ public class Player
     {
         if (!Visible(crowns[0]))
         {
-            shownTexts.Remove(card);
+            shownLines.Remove(card);
             return;
         }
         PrintChanged(card, name + " crowns: " + crowns.Count(c => c.sprite == won) + "/" + crowns.Length);
@@ -266,9 +266,9 @@ public class Player
     private void PrintChanged(Component key, string line)
     {
         var shown = "  " + line;
-        if (!shownTexts.TryGetValue(key, out var last) || last != shown)
+        if (!shownLines.TryGetValue(key, out var last) || last != shown)
         {
-            shownTexts[key] = shown;
+            shownLines[key] = shown;
             output.WriteLine(shown);
         }
     }
@@ -291,7 +291,7 @@ public class Player
             bool visible = text.enabled && text.color.a > 0 && Visible(text) && !string.IsNullOrEmpty(text.text);
             if (!visible)
             {
-                shownTexts.Remove(text);
+                shownLines.Remove(text);
                 continue;
             }
             bool red = text.color.r > 0.9f && text.color.g < 0.1f && text.color.b < 0.1f;

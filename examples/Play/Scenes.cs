@@ -621,6 +621,6 @@ public static class Scenes
         board.btnConnectApple.gameObject.SetActive(false);
         board.btnShare = Btn("Share", t, board.OnClickShare);
         Btn("Resume", t, board.OnClickResume);
-        group.gameObject.AddComponent<DailyLeaderboardTouchControll>().dailyLeaderboard = board;
+        group.gameObject.AddComponent<DailyLeaderboardTouchControl>().dailyLeaderboard = board;
     }
 }

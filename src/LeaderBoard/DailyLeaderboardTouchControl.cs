@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class DailyLeaderboardTouchControll : MonoBehaviour
+public class DailyLeaderboardTouchControl : MonoBehaviour
 {
     Vector2 fingerStartPos = Vector2.zero; // Position where touch started
 

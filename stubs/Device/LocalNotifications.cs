@@ -1,4 +1,6 @@
 // Stand-in for the device's local notifications and share sheet: recorded in DeviceLog.
+using System.IO;
+
 public static class LocalNotifications
 {
     public static void Schedule(string title, string body, int delaySeconds)
@@ -16,6 +18,6 @@ public static class NativeShare
 {
     public static void Share(string imagePath, string text)
     {
-        DeviceLog.Write("share: " + text + " (" + imagePath + ")");
+        DeviceLog.Write("share: " + text + " (" + (File.Exists(imagePath) ? imagePath : "no file at " + imagePath) + ")");
     }
 }

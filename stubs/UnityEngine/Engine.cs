@@ -280,6 +280,11 @@ namespace UnityEngine
                 return;
             }
             var go = obj as GameObject;
+            if (go == null && !(obj is Component))
+            {
+                obj.destroyed = true;
+                return;
+            }
             if (go == null)
             {
                 var c = (Component)obj;

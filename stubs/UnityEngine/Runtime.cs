@@ -95,10 +95,10 @@ namespace UnityEngine
 
     public static class ScreenCapture
     {
-        public static void CaptureScreenshot(string filename)
+        public static Texture2D CaptureScreenshotAsTexture()
         {
-            File.WriteAllBytes(Path.Combine(Application.persistentDataPath, filename), new byte[0]);
-            DeviceLog.Write("screenshot: " + filename);
+            DeviceLog.Write("screenshot");
+            return new Texture2D();
         }
     }
 
@@ -251,6 +251,15 @@ namespace UnityEngine
         public Sprite(string name)
         {
             this.name = name;
+        }
+    }
+
+    /// <summary>A picture of the screen; nothing renders, so it is blank and encodes to no bytes.</summary>
+    public class Texture2D : Object
+    {
+        public byte[] EncodeToPNG()
+        {
+            return new byte[0];
         }
     }
 

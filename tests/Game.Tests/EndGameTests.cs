@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -76,6 +77,8 @@ public class EndGameTests : TestPlayer
     {
         Resume("Classic", "2 4 2 4;4 2 4 2;2 4 2 8;4 2 4 8");
         Do("key DownArrow", "click Undo", "click Doubler", "tile 3 2", "key LeftArrow", "wait 6", "click Share", "click Retry");
-        Assert.Contains("analytics: end_game map=Classic mode=Classic score=108 best_tile=16 undo_used=1 remove_used=0 x2_used=1 result_shared=1", DeviceLog.Take());
+        var log = DeviceLog.Take();
+        Assert.Contains("analytics: end_game map=Classic mode=Classic score=108 best_tile=16 undo_used=1 remove_used=0 x2_used=1 result_shared=1", log);
+        Assert.Contains("share: Can you beat my score in today's 2048 challenge? market://details?id=com.tornelin.daily2048 (" + Path.Combine(Application.persistentDataPath, "share.png") + ")", log);
     }
 }

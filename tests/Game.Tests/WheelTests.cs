@@ -38,7 +38,9 @@ public class WheelTests : TestPlayer
         Assert.True(slice >= 0 && slice < 7, "seed " + seed + " wins a reward");
         AssertWheelStoppedOnSlice(slice == 0 ? 8 : slice);
 
-        Do("click Claim");
+        Player.Click("Claim");
+        Player.Click("Claim"); // a second tap before the reward is saved gives nothing more
+        Player.Settle();
         var was = JsonUtility.FromJson<PlayerData>(before);
         int jackpot = reward.rewardType == SpinRewardType.Jackpot ? 1 : 0;
         int Gain(PowerUpType type) => (reward.rewardType == SpinRewardType.Powerup && reward.powerupType == type ? reward.quantity : 0) + 3 * jackpot;

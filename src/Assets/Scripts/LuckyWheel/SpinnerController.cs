@@ -144,6 +144,7 @@ public class SpinnerController : MonoBehaviour
 	public void OnTouchClaim()
 	{
 		SoundManager.Instance.PlayButtonSound();
+		btnClaim.interactable = false;
 		rewardController.SaveReward(callback: () =>
 		{
 			isRotating = false;
@@ -193,6 +194,7 @@ public class SpinnerController : MonoBehaviour
 		btnSpin.gameObject.SetActive(false);
 
 		btnClaim.gameObject.SetActive(true);
+		btnClaim.interactable = true;
 		btnClose.gameObject.SetActive(false);
 		btnReSpin.gameObject.SetActive(false);
 

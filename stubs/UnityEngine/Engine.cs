@@ -280,14 +280,14 @@ namespace UnityEngine
                 return;
             }
             var go = obj as GameObject;
-            if (go == null && !(obj is Component))
-            {
-                obj.destroyed = true;
-                return;
-            }
             if (go == null)
             {
-                var c = (Component)obj;
+                var c = obj as Component;
+                if (c == null)
+                {
+                    obj.destroyed = true;
+                    return;
+                }
                 if (c is MonoBehaviour mb && mb.enabledState)
                 {
                     mb.enabledState = false;

@@ -33,7 +33,7 @@ public class FirebaseManager : Singleton<FirebaseManager>
 
     UpdateManagers updateContents;
 
-    string[] _MapID = { "None", "weekDefault", "periods", "newUser", "w0002", "W0001", "WReviewer", "28082017", "25092017", "18092017", "11092017", "04092017", "m0001", "m0002", "m0003", "m0004", "m0005", "m0006", "m0007", "m0008", "m0009", "m0010", "m0011", "m0012", "m0013", "m0014", "m0015", "m0016", "m0017", "m0018", "m0019", "m0020", "m0021", "m0022", "m0023", "m0024", "m0025", "m0026", "m0027", "m0028", "m0029", "m0030", "m0031" };
+    string[] mapIdNames = { "None", "weekDefault", "periods", "newUser", "w0002", "W0001", "WReviewer", "28082017", "25092017", "18092017", "11092017", "04092017", "m0001", "m0002", "m0003", "m0004", "m0005", "m0006", "m0007", "m0008", "m0009", "m0010", "m0011", "m0012", "m0013", "m0014", "m0015", "m0016", "m0017", "m0018", "m0019", "m0020", "m0021", "m0022", "m0023", "m0024", "m0025", "m0026", "m0027", "m0028", "m0029", "m0030", "m0031" };
 
     public enum MapID
     {
@@ -331,7 +331,7 @@ public class FirebaseManager : Singleton<FirebaseManager>
     {
         for (int i = 0; i < mapContents.Length; i++)
         {
-            if (_MapID[(int)mapContents[i].mapID] == "weekDefault")
+            if (mapIdNames[(int)mapContents[i].mapID] == "weekDefault")
             {
                 var weekObject = JsonUtility.FromJson<WeekSetting>(mapContents[i].mapSettings);
                 if (callback != null)
@@ -350,7 +350,7 @@ public class FirebaseManager : Singleton<FirebaseManager>
         var thisIDMap = string.Format("{0}{1}{2}", startOfThisWeek.Day.ToString("00"), startOfThisWeek.Month.ToString("00"), startOfThisWeek.Year.ToString("00"));
         for (int i = 0; i < mapContents.Length; i++)
         {
-            if (_MapID[(int)mapContents[i].mapID] == thisIDMap)
+            if (mapIdNames[(int)mapContents[i].mapID] == thisIDMap)
             {
                 var weekObject = JsonUtility.FromJson<WeekSetting>(mapContents[i].mapSettings);
                 if (callback != null)
@@ -366,7 +366,7 @@ public class FirebaseManager : Singleton<FirebaseManager>
     {
         for (int i = 0; i < mapContents.Length; i++)
         {
-            if (_MapID[(int)mapContents[i].mapID] == mapId)
+            if (mapIdNames[(int)mapContents[i].mapID] == mapId)
             {
                 var mapObject = JsonUtility.FromJson<MapSetting>(mapContents[i].mapSettings);
                 if (callback != null)
@@ -385,7 +385,7 @@ public class FirebaseManager : Singleton<FirebaseManager>
         var thisIDMap = string.Format("{0}{1}{2}", now.Day.ToString("00"), now.Month.ToString("00"), now.Year.ToString("00"));
         for (int i = 0; i < mapContents.Length; i++)
         {
-            if (_MapID[(int)mapContents[i].mapID] == thisIDMap)
+            if (mapIdNames[(int)mapContents[i].mapID] == thisIDMap)
             {
                 var mapObject = JsonUtility.FromJson<MapSetting>(mapContents[i].mapSettings);
                 if (mapObject != null)
@@ -404,7 +404,7 @@ public class FirebaseManager : Singleton<FirebaseManager>
     {
         for (int i = 0; i < mapContents.Length; i++)
         {
-            if (_MapID[(int)mapContents[i].mapID] == "newUser")
+            if (mapIdNames[(int)mapContents[i].mapID] == "newUser")
             {
                 var mapObject = JsonUtility.FromJson<MapSetting>(mapContents[i].mapSettings);
                 if (callback != null)

@@ -32,7 +32,7 @@ public class DailyTests : TestPlayer
         Launch(1, () =>
         {
             var firebase = FirebaseManager.Instance;
-            var ids = (string[])typeof(FirebaseManager).GetField("_MapID", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(firebase);
+            var ids = (string[])typeof(FirebaseManager).GetField("mapIdNames", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(firebase);
             ids[(int)FirebaseManager.MapID.D28082017] = DateTime.Now.ToString("ddMMyyyy");
             var map = JsonUtility.FromJson<MapSetting>(Scenes.Map("m0011"));
             map.mapID = "override";

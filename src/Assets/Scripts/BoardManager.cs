@@ -158,23 +158,23 @@ public class BoardManager : MonoBehaviour
 
         rows.Clear();
         columns.Clear();
-        int le = -1;
-        int ni = -1;
+        int rowIndex = -1;
+        int columnIndex = -1;
 
         for (int r = 0; r < numOfRows; r++)
         {
-            le++;
+            rowIndex++;
             rows.Add(new HolderArray());
             for (int c = 0; c < numOfCols; c++)
             {
                 HolderBehaviour holder = GetHolderFromArray(r, c);
                 if (holder.holderType == HolderType.Normal)
                 {
-                    rows[le].list.Add(holder);
+                    rows[rowIndex].list.Add(holder);
                 }
                 else
                 {
-                    le++;
+                    rowIndex++;
                     rows.Add(new HolderArray());
                     listDisableHolder.Add(holder);
                 }
@@ -183,18 +183,18 @@ public class BoardManager : MonoBehaviour
 
         for (int c = 0; c < numOfCols; c++)
         {
-            ni++;
+            columnIndex++;
             columns.Add(new HolderArray());
             for (int r = 0; r < numOfRows; r++)
             {
                 HolderBehaviour holder = GetHolderFromArray(r, c);
                 if (holder.holderType == HolderType.Normal)
                 {
-                    columns[ni].list.Add(holder);
+                    columns[columnIndex].list.Add(holder);
                 }
                 else
                 {
-                    ni++;
+                    columnIndex++;
                     columns.Add(new HolderArray());
                     listDisableHolder.Add(holder);
                 }

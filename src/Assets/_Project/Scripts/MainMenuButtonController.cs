@@ -161,11 +161,11 @@ public class MainMenuButtonController : MonoBehaviour
         else
         {
             var listRequiredTile = GetListFromString(requiredTiles);
-            var lisrRewardEachTile = GetListFromString(rewardEachTile);
+            var listRewardEachTile = GetListFromString(rewardEachTile);
             for (int i = 0; i < map.listReward.Count; i++)
             {
                 map.listReward[i].requiredTileNumber = listRequiredTile[i];
-                map.listReward[i].coinBonus = lisrRewardEachTile[i];
+                map.listReward[i].coinBonus = listRewardEachTile[i];
             }
         }
     }

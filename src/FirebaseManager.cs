@@ -197,7 +197,6 @@ public class FirebaseManager : Singleton<FirebaseManager>
                 break;
         }
 
-        var val = FirebaseRemoteConfig.GetValue(FirebaseKeys.enableDefaultMapForNewUser.ToString()).LongValue;
         Singleton<PlayerDataManagement>.Instance.currentData.enableDefaultMapForNewUser = (FirebaseRemoteConfig.GetValue(FirebaseKeys.enableDefaultMapForNewUser.ToString()).LongValue == 1);
 
         if (!Singleton<PlayerDataManagement>.Instance.currentData.fetched)
@@ -461,7 +460,6 @@ public class FirebaseManager : Singleton<FirebaseManager>
         if (string.IsNullOrEmpty(id))
             return;
 
-        var dataPath = GetLeaderboardDatabasePath();
         if (IsNewUser())
         {
             Singleton<NativeLeaderboardController>.Instance.GetLocalPlayerRank(GameMode.NewUser, (ILeaderboard data) =>

@@ -1873,7 +1873,6 @@ public class BoardManager : MonoBehaviour
         List<TileBehaviour> cells = new List<TileBehaviour>();
         
         HolderBehaviour holder = null;
-        int i = 0;
         
         var nodeCenter = tile.holder;
         int indexTileArray = 0;
@@ -2085,7 +2084,6 @@ public class BoardManager : MonoBehaviour
         List<TileBehaviour> cells = new List<TileBehaviour>();
         
         HolderBehaviour holder = null;
-        int i = 0;
         
         var nodeCenter = tile.holder;
         int indexTileArray = 0;

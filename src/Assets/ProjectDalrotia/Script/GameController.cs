@@ -513,14 +513,14 @@ public class GameController : Singleton<GameController>
 
     public void AlignGameUIWithBanner()
     {
-        mainGameRect.DOAnchorPosY(0, 0.2f); ;
+        mainGameRect.DOAnchorPosY(0, 0.2f);
         optionPanelRect.DOAnchorPosY(0, 0.2f);
         shopPanelRect.DOAnchorPosY(0, 0.2f);
     }
 
     public void AlignGameUIWithOutBanner()
     {
-        mainGameRect.DOAnchorPosY(-10, 0.2f); ;
+        mainGameRect.DOAnchorPosY(-10, 0.2f);
         optionPanelRect.DOAnchorPosY(-10, 0.2f);
         shopPanelRect.DOAnchorPosY(-10, 0.2f);
     }

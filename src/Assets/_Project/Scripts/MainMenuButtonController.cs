@@ -101,57 +101,42 @@ public class MainMenuButtonController : MonoBehaviour
         }
         string requiredTiles = string.Empty;
         string rewardEachTile = string.Empty;
-        ConfigValue tempValue;
         switch (map.gameMode)
         {
             case GameMode.Classic:
-                tempValue = FirebaseRemoteConfig.GetValue(FirebaseKeys.classicLifetimeChallengeGoal.ToString());
-                requiredTiles = tempValue.StringValue;
+                requiredTiles = FirebaseRemoteConfig.GetValue(FirebaseKeys.classicLifetimeChallengeGoal.ToString()).StringValue;
 
-                tempValue = FirebaseRemoteConfig.GetValue(FirebaseKeys.classicLifetimeChallengeReward.ToString());
-                rewardEachTile = tempValue.StringValue;
+                rewardEachTile = FirebaseRemoteConfig.GetValue(FirebaseKeys.classicLifetimeChallengeReward.ToString()).StringValue;
                 break;
             case GameMode.Painter:
-                tempValue = FirebaseRemoteConfig.GetValue(FirebaseKeys.painterLifetimeChallengeGoal.ToString());
-                requiredTiles = tempValue.StringValue;
+                requiredTiles = FirebaseRemoteConfig.GetValue(FirebaseKeys.painterLifetimeChallengeGoal.ToString()).StringValue;
 
-                tempValue = FirebaseRemoteConfig.GetValue(FirebaseKeys.painterLifetimeChallengeReward.ToString());
-                rewardEachTile = tempValue.StringValue;
+                rewardEachTile = FirebaseRemoteConfig.GetValue(FirebaseKeys.painterLifetimeChallengeReward.ToString()).StringValue;
                 break;
             case GameMode.Heart:
-                tempValue = FirebaseRemoteConfig.GetValue(FirebaseKeys.heartLifetimeChallengeGoal.ToString());
-                requiredTiles = tempValue.StringValue;
+                requiredTiles = FirebaseRemoteConfig.GetValue(FirebaseKeys.heartLifetimeChallengeGoal.ToString()).StringValue;
 
-                tempValue = FirebaseRemoteConfig.GetValue(FirebaseKeys.heartLifetimeChallengeReward.ToString());
-                rewardEachTile = tempValue.StringValue;
+                rewardEachTile = FirebaseRemoteConfig.GetValue(FirebaseKeys.heartLifetimeChallengeReward.ToString()).StringValue;
                 break;
             case GameMode.Zero:
-                tempValue = FirebaseRemoteConfig.GetValue(FirebaseKeys.zeroLifetimeChallengeGoal.ToString());
-                requiredTiles = tempValue.StringValue;
+                requiredTiles = FirebaseRemoteConfig.GetValue(FirebaseKeys.zeroLifetimeChallengeGoal.ToString()).StringValue;
 
-                tempValue = FirebaseRemoteConfig.GetValue(FirebaseKeys.zeroLifetimeChallengeReward.ToString());
-                rewardEachTile = tempValue.StringValue;
+                rewardEachTile = FirebaseRemoteConfig.GetValue(FirebaseKeys.zeroLifetimeChallengeReward.ToString()).StringValue;
                 break;
             case GameMode.Max:
-                tempValue = FirebaseRemoteConfig.GetValue(FirebaseKeys.maxLifetimeChallengeGoal.ToString());
-                requiredTiles = tempValue.StringValue;
+                requiredTiles = FirebaseRemoteConfig.GetValue(FirebaseKeys.maxLifetimeChallengeGoal.ToString()).StringValue;
 
-                tempValue = FirebaseRemoteConfig.GetValue(FirebaseKeys.maxLifetimeChallengeReward.ToString());
-                rewardEachTile = tempValue.StringValue;
+                rewardEachTile = FirebaseRemoteConfig.GetValue(FirebaseKeys.maxLifetimeChallengeReward.ToString()).StringValue;
                 break;
             case GameMode.Frozen:
-                tempValue = FirebaseRemoteConfig.GetValue(FirebaseKeys.frozenLifetimeChallengeGoal.ToString());
-                requiredTiles = tempValue.StringValue;
+                requiredTiles = FirebaseRemoteConfig.GetValue(FirebaseKeys.frozenLifetimeChallengeGoal.ToString()).StringValue;
 
-                tempValue = FirebaseRemoteConfig.GetValue(FirebaseKeys.frozenLifetimeChallengeReward.ToString());
-                rewardEachTile = tempValue.StringValue;
+                rewardEachTile = FirebaseRemoteConfig.GetValue(FirebaseKeys.frozenLifetimeChallengeReward.ToString()).StringValue;
                 break;
             case GameMode.UniCorn:
-                tempValue = FirebaseRemoteConfig.GetValue(FirebaseKeys.unicornLifetimeChallengeGoal.ToString());
-                requiredTiles = tempValue.StringValue;
+                requiredTiles = FirebaseRemoteConfig.GetValue(FirebaseKeys.unicornLifetimeChallengeGoal.ToString()).StringValue;
 
-                tempValue = FirebaseRemoteConfig.GetValue(FirebaseKeys.unicornLifetimeChallengeReward.ToString());
-                rewardEachTile = tempValue.StringValue;
+                rewardEachTile = FirebaseRemoteConfig.GetValue(FirebaseKeys.unicornLifetimeChallengeReward.ToString()).StringValue;
                 break;
         }
         if (string.IsNullOrEmpty(rewardEachTile) || string.IsNullOrEmpty(requiredTiles))

@@ -24,8 +24,11 @@ public class MenuTests : TestPlayer
         if (enough)
         {
             Assert.Equal("menu + unlock panel", Player.Screen());
+            Player.Click("Yes");
+            Engine.Step();
             Do("click Yes");
             Assert.Equal(30, Data.coin);
+            Assert.Single(Data.listUnlockedMode, "Zero");
             Assert.Equal("30", TextOf("CoinText"));
             Assert.Contains("analytics: unlock_mode mode=Zero", DeviceLog.Take());
             Relaunch();
@@ -54,6 +57,10 @@ public class MenuTests : TestPlayer
         Assert.False(SoundManager.Instance.SoundEnable);
         Do("click Credits");
         Assert.StartsWith("2048 Daily Challenges", TextOf("CreditsText"));
+        Player.Click("CloseCredits");
+        Engine.Step();
+        Do("click Credits");
+        Assert.True(Game.gameUIController.credit.canvasGroup.interactable);
         Do("click CloseCredits", "click Language", "click Tiếng Việt");
         Assert.Equal("Tiếng Việt", TextOf("LanguageName"));
         Assert.Equal("Cổ điển", TextOf("Board4x4Mode"));

@@ -317,6 +317,10 @@ public class MainMenuButtonController : MonoBehaviour
 
     public void OnClickBuyMode()
     {
+        if (IsUnlocked)
+        {
+            return;
+        }
         Singleton<PlayerDataManagement>.Instance.currentData.listUnlockedMode.Add(mapId);
         Singleton<PlayerDataManagement>.Instance.currentData.coin -= coinUnlock;
         Singleton<PlayerDataManagement>.Instance.Save();

@@ -20,6 +20,7 @@ public class CreditBehaviour : MonoBehaviour
     {
         Singleton<GameUIMovementManager>.Instance.state = GameUIMovementManager.State.Credit;
         isShow = true;
+        canvasGroup.DOKill();
         canvasGroup.DOFade(1f, 0.3f);
         canvasGroup.interactable = true;
         canvasGroup.blocksRaycasts = true;

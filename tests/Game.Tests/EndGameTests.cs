@@ -44,6 +44,18 @@ public class EndGameTests : TestPlayer
     }
 
     [Fact]
+    public void DoubleRewardAddsTheCrownsCoinsOnceForTwoTaps()
+    {
+        Resume("Classic", "2 4 2 4;4 2 4 2;2 4 2 8;4 2 1024 1024", coins: 50);
+        Do("key LeftArrow", "wait 6");
+        Player.Click("DoubleReward");
+        Engine.Step();
+        Do("click DoubleReward");
+        Assert.Equal(70, Data.coin);
+        Assert.Equal("game + end screen", Player.Screen());
+    }
+
+    [Fact]
     public void RatingIsAskedOnRetryAfterTheFirstCrownedGameOnly()
     {
         Resume("Classic", "2 4 2 4;4 2 4 2;2 4 2 8;4 2 1024 1024");

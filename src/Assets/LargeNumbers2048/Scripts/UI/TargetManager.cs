@@ -134,6 +134,8 @@ public class TargetManager : MonoBehaviour
     {
         AdsManager.Instance.ShowRewardBasedVideo(() =>
         {
+            btnSkip.interactable = false;
+            btnX2Reward.interactable = false;
             StartCoroutine(DoubleRewardProgress());
         });
     }

@@ -81,4 +81,13 @@ public class ModeTests : TestPlayer
         }
         Assert.True(ScoreTracker.Instance.Score > 100);
     }
+
+    [Fact]
+    public void HeartsMergingWithNoNumberTileLeftEndTheirEffect()
+    {
+        Resume("Heart", "H H . .;. . . .;. . . .;. . . .", 21);
+        Do("key LeftArrow");
+        Assert.DoesNotContain(Cells(), c => c != "H" && c != ".");
+        Assert.Equal(GameState.Playing, Board.state);
+    }
 }

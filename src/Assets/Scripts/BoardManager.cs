@@ -2165,7 +2165,7 @@ public class BoardManager : MonoBehaviour
                 }
             }
 
-            tile2 = CaculateNumberForHeartUpgrading(tile1);
+            tile2 = tile1 == null ? null : CaculateNumberForHeartUpgrading(tile1);
         }
 
         StartCoroutine(HeartEffect(heartTile, tile1, tile2));

@@ -225,9 +225,9 @@ public class FirebaseManager : Singleton<FirebaseManager>
                     Singleton<GameController>.Instance.todayChallenge.LoadNewChallenge();
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
-
+                Debug.LogException(e);
             }
         }
         if (ReferenceEquals(updateContents, null))
@@ -538,7 +538,7 @@ public class FirebaseManager : Singleton<FirebaseManager>
         if (string.IsNullOrEmpty(id))
             return;
 
-        var dataPath = GetLeaderboardDatabasePathByDateOfWeek(DateTime.Now.AddDays(-1));
+        var dataPath = GetLeaderboardDatabasePathOfYesterDay();
         var info = JsonUtility.FromJson<PlayerInfo>(JsonUtility.ToJson(Singleton<PlayerDataManagement>.Instance.currentData.playerInfo));
         info.highScore = score;
         info.maxTile = maxTile;

@@ -69,6 +69,20 @@ public class DailyTests : TestPlayer
     }
 
     [Fact]
+    public void ChallengeEndedTheNextDayIsReportedToTheBoardOfYesterday()
+    {
+        SaveBoard("newUser", NearEnd, newUser: true);
+        Launch();
+        Do("click Daily", "click Play");
+        Data.timeInstallGame -= 24 * 3600;
+        FirebaseManager.Instance.dayStartChallenge = DateTime.Now.AddDays(-1).Day;
+        Do("key LeftArrow", "wait 6");
+
+        var entry = (Dictionary<string, object>)FirebaseDatabase.DefaultInstance.GetReference("daily_leaderboard_for_new_user/" + Data.playerInfo.id).GetValueAsync().Result.Value;
+        Assert.Equal(108L, entry["highScore"]);
+    }
+
+    [Fact]
     public void LeaderboardListsTheTopScoresAndCountsThePlayers()
     {
         foreach (var (name, score) in new[] { ("Ann", 500), ("Bob", 300), ("Cat", 50) })

@@ -132,16 +132,17 @@ public class NativeLeaderboardController : Singleton<NativeLeaderboardController
     public void ShowLeaderboardUI(GameMode gameMode, System.Action onCompleted = null)
     {
         string leaderboardID = GetLeaderBoardIdFromGameMode(gameMode);
+        System.Action<UIStatus> callback = status => { if (onCompleted != null) onCompleted(); };
         switch (gameMode)
         {
             case GameMode.Daily:
-                PlayGamesPlatform.Instance.ShowLeaderboardUI(leaderboardID, GooglePlayGames.BasicApi.LeaderboardTimeSpan.Daily, null);
+                PlayGamesPlatform.Instance.ShowLeaderboardUI(leaderboardID, GooglePlayGames.BasicApi.LeaderboardTimeSpan.Daily, callback);
                 break;
             case GameMode.NewUser:
-                PlayGamesPlatform.Instance.ShowLeaderboardUI(leaderboardID, GooglePlayGames.BasicApi.LeaderboardTimeSpan.Daily, null);
+                PlayGamesPlatform.Instance.ShowLeaderboardUI(leaderboardID, GooglePlayGames.BasicApi.LeaderboardTimeSpan.Daily, callback);
                 break;
             default:
-                PlayGamesPlatform.Instance.ShowLeaderboardUI(leaderboardID, GooglePlayGames.BasicApi.LeaderboardTimeSpan.AllTime, null);
+                PlayGamesPlatform.Instance.ShowLeaderboardUI(leaderboardID, GooglePlayGames.BasicApi.LeaderboardTimeSpan.AllTime, callback);
                 break;
         }
     }

@@ -71,6 +71,7 @@ public class TodayChallengesController : MonoBehaviour
         {
             txtRanking.enabled = false;
             button.interactable = false;
+            txtNetworkState.gameObject.SetActive(true);
             txtNetworkState.color = redColor;
             txtNetworkState.text = "Connection lost";
             isGameLoaded = false;

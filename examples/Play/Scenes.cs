@@ -272,6 +272,7 @@ public static class Scenes
     {
         var group = Group(name, parent, 0);
         var board = group.gameObject.AddComponent<BoardManager>();
+        board.state = GameState.Paused;
         board.canvasGroup = group;
         board.gridLayoutGroup = Add<GridLayoutGroup>("Grid", group.transform);
         board.boardHolder = board.gridLayoutGroup.transform;

@@ -9,7 +9,8 @@ public class StartTests : TestPlayer
     {
         Launch();
         Assert.Equal("menu + first time question", Player.Screen());
-        Do("click Yes");
+        Do("click Yes", "swipe left");
+        Assert.Equal("menu", Player.Screen());
         Data.coin = 345;
         Do("click Classic", "click Play", "key Escape");
         Relaunch();
